@@ -1,0 +1,9 @@
+namespace KansokuMailRcv
+{
+    enum datekind
+    {
+        yymmdd,
+        yymm,
+        mmdd
+    }
+}
