@@ -356,11 +356,12 @@ namespace KansokuMailRcv
 		private StartSettingClass StartSetting_Read()
 		{
 			string FileName = CommonClass.StartSetFile;
+			System.IO.FileStream fs = null;
 			try
 			{			
 				XmlSerializer serializer = 
 					new XmlSerializer(typeof(StartSettingClass));
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					FileName, System.IO.FileMode.Open);
 				StartSettingClass obj = 
 					(StartSettingClass) serializer.Deserialize(fs);
@@ -369,6 +370,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{
+				if(fs != null) fs.Close();
 				MessageBox.Show("起動設定ファイルを正常に読み込めませんでした", CommonClass.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				StartSettingClass objnew = new StartSettingClass();
 				return objnew;
@@ -382,11 +384,12 @@ namespace KansokuMailRcv
 		private bool StartSetting_Write(StartSettingClass ssc)
 		{
 			string FileName = CommonClass.StartSetFile;
+			System.IO.FileStream fs = null;
 			try
 			{			
 				XmlSerializer serializer = 
 					new XmlSerializer(typeof(StartSettingClass));
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					FileName,System.IO.FileMode.Create);
 
 				//シリアル化し、XML ファイルに保存する
@@ -396,6 +399,7 @@ namespace KansokuMailRcv
 			}
 			catch (Exception)
 			{
+				if(fs != null) fs.Close();
 				return false;
 			}
 			

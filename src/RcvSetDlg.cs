@@ -227,11 +227,12 @@ namespace KansokuMailRcv
 		public static RcvSettingClass RcvSetting_Read()
 		{
 			string filename = CommonClass.RcvSetFile;
+			System.IO.FileStream fs = null;
 			try
 			{
 				XmlSerializer serializer =
 					new XmlSerializer(typeof(RcvSettingClass));
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					filename, System.IO.FileMode.Open);
 				RcvSettingClass obj = (RcvSettingClass)serializer.Deserialize(fs);
 				fs.Close();
@@ -240,6 +241,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{
+				if(fs != null) fs.Close();
 				return new RcvSettingClass();
 			}
 		}
@@ -249,11 +251,12 @@ namespace KansokuMailRcv
 			string filename = CommonClass.RcvSetFile;
 			string pass = rsc.PopPass;
 			rsc.PopPass = CryptoClass.EncryptString(pass);
+			System.IO.FileStream fs = null;
 			try
 			{
 				XmlSerializer serializer =
 					new XmlSerializer(typeof(RcvSettingClass));
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					filename, System.IO.FileMode.Create);
 				//シリアル化し、XMLファイルに保存する
 				serializer.Serialize(fs, rsc);
@@ -261,6 +264,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{
+				if(fs != null) fs.Close();
 				return false;
 			}
 			finally

@@ -277,13 +277,14 @@ namespace KansokuMailRcv
 		{
 			string filename = CommonClass.UserSetFile;
 			UserSettingClass[] file;
+			System.IO.FileStream fs = null;
 			try
 			{
 				//逆シリアル化するのに必要なオブジェクトを作成する
 				XmlSerializer serializer =
 					new XmlSerializer(typeof(UserSettingClass[]));
 				//ファイルを開く
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					filename, System.IO.FileMode.Open);
 
 				//XMLファイルから読み込み、逆シリアル化する
@@ -296,6 +297,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{
+				if(fs != null) fs.Close();
 				return null;
 			}
 			return file;
@@ -316,13 +318,14 @@ namespace KansokuMailRcv
 			}
 			else
 				file = null;
+			System.IO.FileStream fs = null;
 			try
 			{
 				//XmlSerializerオブジェクトを作成
 				XmlSerializer serializer = 
 					new XmlSerializer(typeof(UserSettingClass[]));
 				//書き込むファイルを開く
-				System.IO.FileStream fs = new System.IO.FileStream(
+				fs = new System.IO.FileStream(
 					filename, System.IO.FileMode.Create);
 				//シリアル化し、XMLファイルに保存する
 				serializer.Serialize(fs, file);
@@ -331,6 +334,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{				
+				if(fs != null) fs.Close();
 				return false;
 			}
 			return true;

@@ -85,7 +85,7 @@ namespace KansokuMailRcv
 				}
 			}
 			byte[] buf = parts[index].PartBody.BinaryValue;
-			System.IO.FileStream fs;
+			System.IO.FileStream fs = null;
 			try
 			{
 				fs = new System.IO.FileStream(
@@ -97,6 +97,7 @@ namespace KansokuMailRcv
 			}
 			catch
 			{
+				if(fs != null) fs.Close();
 				return null;
 			}
 
@@ -144,8 +145,9 @@ namespace KansokuMailRcv
 			int pattern, UserSettingClass usc, 
 			FolderStructSetting fss)
 		{
-			if(!System.IO.Directory.Exists(CommonClass.Tmp_DataDir))
-				System.IO.Directory.CreateDirectory(CommonClass.Tmp_DataDir);
+			if(System.IO.Directory.Exists(CommonClass.Tmp_DataDir))
+				System.IO.Directory.Delete(CommonClass.Tmp_DataDir, true);
+			System.IO.Directory.CreateDirectory(CommonClass.Tmp_DataDir);
 			AstMailMessageReader.AstMessageBody.AstPart[] parts = MMR.MessageBody.Parts;
 			if(parts == null) return false;
 			for(int i=1; i<parts.Length; i++)
@@ -154,27 +156,31 @@ namespace KansokuMailRcv
 					CommonClass.DataFile1)
 				{
 					byte[] buf = parts[i].PartBody.BinaryValue;
-					System.IO.FileStream fs = new System.IO.FileStream(
+					using(System.IO.FileStream fs = new System.IO.FileStream(
 						CommonClass.Tmp_DataDir + 
 						Path.DirectorySeparatorChar+
 						CommonClass.DataFile1,
 						System.IO.FileMode.Create, 
-						System.IO.FileAccess.Write);		
-					fs.Write(buf, 0, buf.Length);
-					fs.Close();
+						System.IO.FileAccess.Write))
+					{
+						fs.Write(buf, 0, buf.Length);
+						fs.Close();
+					}
 				}
 				else if((string)(parts[i].PartHeader.GetFilename()) == 
 					CommonClass.DataFile2)
 				{
 					byte[] buf = parts[i].PartBody.BinaryValue;
-					System.IO.FileStream fs = new System.IO.FileStream(
+					using(System.IO.FileStream fs = new System.IO.FileStream(
 						CommonClass.Tmp_DataDir + 
 						Path.DirectorySeparatorChar +
 						CommonClass.DataFile2,
 						System.IO.FileMode.Create, 
-						System.IO.FileAccess.Write);		
-					fs.Write(buf, 0, buf.Length);
-					fs.Close();
+						System.IO.FileAccess.Write))
+					{
+						fs.Write(buf, 0, buf.Length);
+						fs.Close();
+					}
 				}
 			}
 			if(pattern==1 || pattern==3)	//Data1
@@ -447,7 +453,8 @@ namespace KansokuMailRcv
 				string[] dirs = Directory.GetDirectories(sourceDir);
 				foreach (string dir in dirs)
 				{
-					CopyDirectory(dir, destDir + Path.GetFileName(dir));
+					if(CopyDirectory(dir, destDir + Path.GetFileName(dir)) == false)
+						return false;
 				}
 			}
 			catch(Exception)

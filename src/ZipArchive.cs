@@ -14,9 +14,11 @@ namespace KansokuMailRcv
         //unzip
         public static bool ZipDecompress(string zippath, string extractdir)
         {
+            FileStream fs = null;
+            FileStream fos = null;
             try
             {
-                FileStream fs = new FileStream(zippath, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(zippath, FileMode.Open, FileAccess.Read);
                 ZipInputStream s = new ZipInputStream(fs);
                 ZipEntry ze;
                 // An empty or null target extracts under the current directory; the trailing
@@ -41,7 +43,7 @@ namespace KansokuMailRcv
                         }
                         String dir = Path.GetDirectoryName(path);
                         Directory.CreateDirectory(dir);
-                        FileStream fos = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Write);
+                        fos = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Write);
                         byte[] buffer = new byte[2048];
                         int len;
                         while ((len = s.Read(buffer, 0, buffer.Length)) > 0)
@@ -60,6 +62,8 @@ namespace KansokuMailRcv
             }
             catch 
             {
+                if (fos != null) fos.Close();
+                if (fs != null) fs.Close();
                 // Any failure, including a corrupt archive, returns false and leaves already
                 // extracted files in place.
                 return false;
@@ -69,11 +73,13 @@ namespace KansokuMailRcv
         //zip
         public static bool ZipCompress(string zippath, String[] filepaths, Boolean OnPath)
         {
+            FileStream fps = null;
+            FileStream streamReader = null;
             try
             {
                 Crc32 crc = new Crc32();
                 //圧縮ファイル作成
-                FileStream fps = new FileStream(zippath, FileMode.Create, FileAccess.Write, FileShare.Write);
+                fps = new FileStream(zippath, FileMode.Create, FileAccess.Write, FileShare.Write);
                 ZipOutputStream s = new ZipOutputStream(fps);
                 s.SetLevel(6);
 
@@ -99,7 +105,7 @@ namespace KansokuMailRcv
                     }
 
                     ZipEntry entry = new ZipEntry(filename);
-                    FileStream streamReader = new FileStream(filepath,FileMode.Open,FileAccess.Read, FileShare.Read);
+                    streamReader = new FileStream(filepath,FileMode.Open,FileAccess.Read, FileShare.Read);
                     // The whole file is read into memory so the CRC and size can be set before the
                     // entry is written.
                     byte[] buffer = new byte[streamReader.Length];
@@ -121,6 +127,8 @@ namespace KansokuMailRcv
             }
             catch (Exception)
             {
+                if (streamReader != null) streamReader.Close();
+                if (fps != null) fps.Close();
             	return false;
             }
             return true;

@@ -76,6 +76,42 @@ namespace KansokuMailRcv.Tests
 		}
 
 		[Fact]
+		public void FailedUnzip_LeavesNothingBehindForTheNextMail()
+		{
+			string save = TempDir();
+			MainFrm mf = Start(false, 1110, Sender("OBS01", "obs1@example.com", "secret", save));
+			Deliver("obs1@example.com", "OBS01", Enc("secret", "a", "a", 0),
+				Zip("Data1.zip", "old", "old.csv", "1"), Tuple.Create("Data2.zip", new byte[] { 1, 2, 3 }));
+			Receive(mf);
+			Assert.Equal("Unzip Err", Row(mf, 0)[4]);
+
+			ClearMailbox();
+			Deliver("obs1@example.com", "OBS01", Enc("secret", "a", "a", 0), Zip("Data1.zip", "new", "x.csv", "2"));
+			Receive(mf);
+
+			Assert.Equal("2", File.ReadAllText(Path.Combine(save, "x.csv")));
+			Assert.Equal("Received", Row(mf, 0)[4]);
+		}
+
+		[Fact]
+		public void FileInADateFolderThatCannotBeCopied_IsAnUnzipErrorAndTheMailStays()
+		{
+			string save = TempDir();
+			MainFrm mf = Start(true, 1110, Sender("OBS01", "obs1@example.com", "secret", save));
+			Deliver("obs1@example.com", "OBS01", Enc("secret", "a", "b", 1), Zip("Data2.zip", "20261213", "y.csv", "3"));
+			string locked = Path.Combine(save, "Data2", "20261213", "y.csv");
+			Directory.CreateDirectory(Path.GetDirectoryName(locked));
+			File.WriteAllText(locked, "old");
+			File.SetLastWriteTime(locked, DateTime.Now.AddDays(-1));
+
+			using (new FileStream(locked, FileMode.Open, FileAccess.Read, FileShare.None))
+				Receive(mf);
+
+			Assert.Equal("Unzip Err", Row(mf, 0)[4]);
+			Assert.Equal(1, MailCount());
+		}
+
+		[Fact]
 		public void MailsThatDoNotMatchAreLeftAloneAndNoDataIsReported()
 		{
 			string save1 = TempDir(), save2 = TempDir();
