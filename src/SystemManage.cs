@@ -6,7 +6,7 @@ using Assistor.Mail;
 namespace KansokuMailRcv
 {
 	/// <summary>
-	/// ICSystemManage の概要の説明です。
+	/// SystemManage の概要の説明です。
 	/// </summary>
 	
 	public class SystemManage
@@ -52,7 +52,7 @@ namespace KansokuMailRcv
 			if(parts == null) return false;
 			for(int i=1; i<parts.Length; i++)
 			{
-				if((string)(parts[i].PartHeader.GetFilename()) == 
+				if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.XmlEncFile)
 					return true;				
 			}
@@ -78,7 +78,7 @@ namespace KansokuMailRcv
 			if(parts == null) return null;
 			for(int i=1; i<parts.Length; i++)
 			{
-				if((string)(parts[i].PartHeader.GetFilename()) == 
+				if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.XmlEncFile)
 				{
 					index = i;
@@ -89,7 +89,7 @@ namespace KansokuMailRcv
 			try
 			{
 				fs = new System.IO.FileStream(
-					(string)CommonClass.Tmp_XmlEncFile,
+					CommonClass.Tmp_XmlEncFile,
 					System.IO.FileMode.Create, 
 					System.IO.FileAccess.Write);		
 				fs.Write(buf, 0, buf.Length);
@@ -119,26 +119,26 @@ namespace KansokuMailRcv
 			return fss;
 		}
 		#endregion
-		#region データZip暗号解凍サブルーチン]
+		#region データZip暗号解凍サブルーチン
 		private int HasDataZip(AstMailMessageReader MMR)
 		{
-			int id = 0;
+			int pattern = 0;
 			AstMailMessageReader.AstMessageBody.AstPart[] parts = MMR.MessageBody.Parts;
-			if(parts == null) return id;
+			if(parts == null) return pattern;
 			for(int i=1; i<parts.Length; i++)
 			{
-				if((string)(parts[i].PartHeader.GetFilename()) == 
+				if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.DataFile1)
 				{
-					id++;
+					pattern++;
 				}
-				else if((string)(parts[i].PartHeader.GetFilename()) == 
+				else if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.DataFile2)
 				{
-					id += 2; 
+					pattern += 2; 
 				}
 			}
-			return id;
+			return pattern;
 		}
 
 		private bool OpenDataZip(AstMailMessageReader MMR,
@@ -152,7 +152,7 @@ namespace KansokuMailRcv
 			if(parts == null) return false;
 			for(int i=1; i<parts.Length; i++)
 			{
-				if((string)(parts[i].PartHeader.GetFilename()) == 
+				if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.DataFile1)
 				{
 					byte[] buf = parts[i].PartBody.BinaryValue;
@@ -167,7 +167,7 @@ namespace KansokuMailRcv
 						fs.Close();
 					}
 				}
-				else if((string)(parts[i].PartHeader.GetFilename()) == 
+				else if(parts[i].PartHeader.GetFilename() == 
 					CommonClass.DataFile2)
 				{
 					byte[] buf = parts[i].PartBody.BinaryValue;
@@ -274,17 +274,17 @@ namespace KansokuMailRcv
 			{
 				return;
 			}
-			int id = Check_SndAddress(MMR.MessageHeader.From);
-			if(id == -1)
+			int index = Check_SndAddress(MMR.MessageHeader.From);
+			if(index == -1)
 				return;
 
-			if(Check_SndID(id, MMR.MessageBody.Body) == false)
+			if(Check_SndID(index, MMR.MessageBody.Body) == false)
 				return;
 
 			if(HasXmlEnc(MMR) == false)
 				return;
 
-			FolderStructSetting fss = Check_Decrypt(MMR, usersetting[id].SendPass);
+			FolderStructSetting fss = Check_Decrypt(MMR, usersetting[index].SendPass);
 			if(fss == null)
 			{
 				return;
@@ -296,26 +296,26 @@ namespace KansokuMailRcv
 				if(rcvsetting.AfterDelete)
 					if(pop.DeleteMessage(k) == false)
 					{
-						SetStatus(id, 3);
+						SetStatus(index, 3);
 						return;
 					}
-				SetStatus(id, 1);
+				SetStatus(index, 1);
 				return;
 			}
 
-			if(OpenDataZip(MMR, pattern, usersetting[id], fss)==false)
+			if(OpenDataZip(MMR, pattern, usersetting[index], fss)==false)
 			{
-				SetStatus(id, 2);
+				SetStatus(index, 2);
 				return;
 			}
 
 			if(rcvsetting.AfterDelete)
 				if(pop.DeleteMessage(k) == false)
 				{
-					SetStatus(id, 3);
+					SetStatus(index, 3);
 					return;
 				}
-			SetStatus(id, 0);
+			SetStatus(index, 0);
 		}
 		#endregion
 		public void ExecMailRcv()
@@ -335,8 +335,8 @@ namespace KansokuMailRcv
 			}
 			parentwindow.WriteHistory(1);
 
-			int rsm = pop.GetMessageCount();
-			if(rsm == 0)
+			int msgcount = pop.GetMessageCount();
+			if(msgcount == 0)
 			{
 				if(pop.Close()==false)
 				{
@@ -347,8 +347,8 @@ namespace KansokuMailRcv
 				return;
 			}
 
-			string[] rsm_s = pop.GetMessageList();			
-			if(rsm_s == null)
+			string[] msglist = pop.GetMessageList();			
+			if(msglist == null)
 			{
 				parentwindow.WriteHistory(-3);
 				if(pop.Close()==false)
@@ -364,7 +364,7 @@ namespace KansokuMailRcv
 				parentwindow.WriteHistory(3);
 				try
 				{					
-					for(int k=1; k<=rsm_s.Length; k++)
+					for(int k=1; k<=msglist.Length; k++)
 					{				
 						DoMailProcessing(k, ref pop);
 					}
