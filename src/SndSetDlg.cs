@@ -258,7 +258,7 @@ namespace KansokuMailRcv
 			tb_Folder.Text = "";
 		}
 
-		private void Nth_DlgShow(int kind)
+		private void Nth_DlgShow(int index)
 		{
 			bt_Change.Enabled = true;
 			bt_Delete.Enabled = true;
@@ -268,8 +268,8 @@ namespace KansokuMailRcv
 			{
 				cb_ID.Items.Add(usc1[i].SendID);
 			}
-			if(kind>=0 && kind<usc1.Length)
-				cb_ID.SelectedIndex = kind;
+			if(index>=0 && index<usc1.Length)
+				cb_ID.SelectedIndex = index;
 			cb_ID.EndUpdate();
 		}
 
@@ -396,7 +396,6 @@ namespace KansokuMailRcv
 			if(usc1 == null)
 			{
 				usc1 = new UserSettingClass[1];
-				usc1[0] = new UserSettingClass();
 				usc1[0] = (UserSettingClass)addusc.Clone();
 			}
 			else
@@ -405,15 +404,12 @@ namespace KansokuMailRcv
 					new UserSettingClass[usc1.Length+1];
 				for(i=0;i<usc1.Length;i++)
 				{
-					tmpusc[i] = new UserSettingClass();
 					tmpusc[i] = (UserSettingClass)usc1[i].Clone();
 				}
-				tmpusc[usc1.Length] = new UserSettingClass();
 				tmpusc[usc1.Length] = (UserSettingClass)addusc.Clone();
 				usc1 = new UserSettingClass[tmpusc.Length];
 				for(j=0;j<tmpusc.Length;j++)
 				{
-					usc1[j] = new UserSettingClass();
 					usc1[j] = (UserSettingClass)tmpusc[j].Clone();
 				}
 			}
@@ -446,18 +442,15 @@ namespace KansokuMailRcv
 				new UserSettingClass[usc1.Length-1];
 			for(int i=0;i<index;i++)
 			{
-				tmpusc[i] = new UserSettingClass();
 				tmpusc[i] = (UserSettingClass)usc1[i].Clone();
 			}
 			for(int i=index+1;i<usc1.Length;i++)
 			{
-				tmpusc[i-1] = new UserSettingClass();
 				tmpusc[i-1] = (UserSettingClass)usc1[i].Clone();
 			}
 			usc1 = new UserSettingClass[tmpusc.Length];
 			for(int i=0;i<tmpusc.Length;i++)
 			{
-				usc1[i] = new UserSettingClass();
 				usc1[i] = (UserSettingClass)tmpusc[i].Clone();
 			}
 		}
@@ -476,16 +469,16 @@ namespace KansokuMailRcv
 
 		private void bt_New_Click(object sender, System.EventArgs e)
 		{
-			SndEditDlg secivc = new SndEditDlg(this);
-			secivc.ShowDialog();			
+			SndEditDlg dlg = new SndEditDlg(this);
+			dlg.ShowDialog();			
 		}
 
 		private void bt_Change_Click(object sender, System.EventArgs e)
 		{
 			int index = cb_ID.SelectedIndex;
-			SndEditDlg secivc = 
+			SndEditDlg dlg = 
 				new SndEditDlg(this, index, usc1[index]);
-			secivc.ShowDialog();	
+			dlg.ShowDialog();	
 		}
 
 		private void bt_OK_Click(object sender, System.EventArgs e)
