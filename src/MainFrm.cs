@@ -28,7 +28,7 @@ namespace KansokuMailRcv
 		private System.Windows.Forms.StatusBarPanel statusBarPanel2;
 		private System.Windows.Forms.StatusBarPanel statusBarPanel3;
 		private System.Windows.Forms.Button bt_Receive;
-		private System.Windows.Forms.Button by_SetTray;
+		private System.Windows.Forms.Button bt_SetTray;
 		private System.Windows.Forms.CheckBox cb_StartTray;
 		private System.Windows.Forms.Timer timer1;
 		private System.Windows.Forms.MenuItem menu_Account;
@@ -126,7 +126,7 @@ namespace KansokuMailRcv
 			this.statusBarPanel2 = new System.Windows.Forms.StatusBarPanel();
 			this.statusBarPanel3 = new System.Windows.Forms.StatusBarPanel();
 			this.bt_Receive = new System.Windows.Forms.Button();
-			this.by_SetTray = new System.Windows.Forms.Button();
+			this.bt_SetTray = new System.Windows.Forms.Button();
 			this.cb_StartTray = new System.Windows.Forms.CheckBox();
 			this.timer1 = new System.Windows.Forms.Timer(this.components);
 			this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
@@ -229,13 +229,13 @@ namespace KansokuMailRcv
 			this.bt_Receive.TabIndex = 4;
 			this.bt_Receive.Text = "今すぐ受信";
 			this.bt_Receive.Click += new System.EventHandler(this.bt_Receive_Click);
-			this.by_SetTray.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.by_SetTray.Location = new System.Drawing.Point(448, 304);
-			this.by_SetTray.Name = "by_SetTray";
-			this.by_SetTray.Size = new System.Drawing.Size(120, 24);
-			this.by_SetTray.TabIndex = 5;
-			this.by_SetTray.Text = "タスクトレイに格納";
-			this.by_SetTray.Click += new System.EventHandler(this.by_SetTray_Click);
+			this.bt_SetTray.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.bt_SetTray.Location = new System.Drawing.Point(448, 304);
+			this.bt_SetTray.Name = "bt_SetTray";
+			this.bt_SetTray.Size = new System.Drawing.Size(120, 24);
+			this.bt_SetTray.TabIndex = 5;
+			this.bt_SetTray.Text = "タスクトレイに格納";
+			this.bt_SetTray.Click += new System.EventHandler(this.bt_SetTray_Click);
 			this.cb_StartTray.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cb_StartTray.Location = new System.Drawing.Point(448, 272);
 			this.cb_StartTray.Name = "cb_StartTray";
@@ -258,7 +258,7 @@ namespace KansokuMailRcv
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 12);
 			this.ClientSize = new System.Drawing.Size(616, 363);
 			this.Controls.Add(this.cb_StartTray);
-			this.Controls.Add(this.by_SetTray);
+			this.Controls.Add(this.bt_SetTray);
 			this.Controls.Add(this.bt_Receive);
 			this.Controls.Add(this.statusBar1);
 			this.Controls.Add(this.rtb_Rireki);
@@ -372,8 +372,7 @@ namespace KansokuMailRcv
 			{
 				if(fs != null) fs.Close();
 				MessageBox.Show("起動設定ファイルを正常に読み込めませんでした", CommonClass.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				StartSettingClass objnew = new StartSettingClass();
-				return objnew;
+				return new StartSettingClass();
 			}
 		}
 
@@ -428,7 +427,7 @@ namespace KansokuMailRcv
 			dlg.ShowDialog();
 		}
 
-		private void by_SetTray_Click(object sender, System.EventArgs e)
+		private void bt_SetTray_Click(object sender, System.EventArgs e)
 		{
 			Store_TaskTray();
 		}
